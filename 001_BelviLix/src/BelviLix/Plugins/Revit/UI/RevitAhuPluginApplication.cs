@@ -22,7 +22,7 @@ namespace BelviLix.Plugins.Revit.UI
     /// </summary>
     public abstract class RevitAhuPluginApplication
     {
-        protected static readonly ILog log = LogManager.GetLogger(typeof(RevitAhuPluginApplication));
+        private static readonly ILog log = LogManager.GetLogger(typeof(RevitAhuPluginApplication));
 
         protected UIApplication app;
         protected UIDocument uiDoc;
