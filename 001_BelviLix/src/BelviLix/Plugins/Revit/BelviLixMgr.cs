@@ -154,7 +154,7 @@ namespace BelviLix.Plugins.Revit
         /// file, downloaded into the data folder. The element gets the manufacturer and the unit's data and, with
         /// insertAirFlows, its air flows in the instance's flow parameters.
         /// </summary>
-        public static FamilyInstance InstallAhu(UIDocument uiDoc, BaseBelviLixAhu ahu, CustomerData customerData, bool insertAirFlows)
+        public static void InstallAhu(UIDocument uiDoc, BaseBelviLixAhu ahu, CustomerData customerData, bool insertAirFlows)
         {
             Document document = uiDoc.Document;
             FamilyInstance element;
@@ -198,8 +198,6 @@ namespace BelviLix.Plugins.Revit
                 element.LookupParameter("Supply Air Flow").Set(ahu.SupplyAirFlow / litresPerSecond);
                 element.LookupParameter("Exhaust Air Flow").Set(ahu.ExhaustAirFlow / litresPerSecond);
             }
-
-            return element;
         }
 
         private static Parameter Data(Element element, string name)
