@@ -34,6 +34,7 @@ public class JobTests
         Assert.Equal(new double[] { 500, 450, 100, 50 }, Values(ahu));
         Assert.False(validateSystems);
         Assert.NotEqual(session, app.CustomerData.SessionGuid);
+        Assert.All(new[] { app.CustomerData.WebApplicationUrl, app.CustomerData.XMLDownloadUrl }, url => Assert.StartsWith("https://units.example/ProUnit/", url));
 
         app.Select();
         Assert.Equal(new double[4], Values(app.CommandInsertAhu(ref validateSystems, app.CustomerData).Ahus.Single()));

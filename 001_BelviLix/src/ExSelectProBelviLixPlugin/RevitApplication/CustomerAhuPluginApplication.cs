@@ -115,8 +115,11 @@ namespace ExSelectProBelviLixPlugin.RevitApplication
                 CustomerData.XMLDownloadUrl = "https://units.example/ProUnit/Tempfiles/";
                 CustomerData.WebApplicationUrl = "https://units.example/ProUnit/CAD2015.aspx";
 
+#if STAGING
+                // Staging service, only in builds that define STAGING.
                 CustomerData.XMLDownloadUrl = "https://staging.example/ProUnit/Tempfiles/";
                 CustomerData.WebApplicationUrl = "https://staging.example/ProUnit/CAD2015.aspx";
+#endif
 
                 // Each new instance starts its own session; CommandInsertAhu replaces it again for
                 // every insert.
@@ -247,7 +250,7 @@ namespace ExSelectProBelviLixPlugin.RevitApplication
                 // Don't check received project if status is default: there is no working internet connection.
                 if (valueReceived.HasValue)
                 {
-                    if ((valueReceived != false) &&
+                    if ((valueReceived == false) ||
                         (receivedProject == null || receivedProject.Ahus == null || receivedProject.Ahus.Count == 0))
                         return;
                 }
@@ -470,8 +473,8 @@ namespace ExSelectProBelviLixPlugin.RevitApplication
 
         /// <summary>
         /// GetHbitmap creates a GDI bitmap owned by the caller; the BitmapSource keeps its own
-        /// copy, so the handle is deleted right away. Skipping DeleteObject leaks one GDI handle
-        /// per call.
+        /// copy, so the handle and the given bitmap are released right away. Skipping DeleteObject
+        /// leaks one GDI handle per call.
         /// </summary>
         private ImageSource ToImageSource(Bitmap bitmap)
         {
@@ -480,6 +483,7 @@ namespace ExSelectProBelviLixPlugin.RevitApplication
             ImageSource wpfBitmap = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                 IntPtr.Zero, System.Windows.Int32Rect.Empty,
                 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            bitmap.Dispose();
 
             if (!DeleteObject(hBitmap))
             {
