@@ -53,7 +53,7 @@ namespace ExSelectProBelviLixPlugin.RevitApplication
         private const string loggingConfigurationFileName = "BelviLix.Plugins.Revit.ExSelectPro.dll.log4net";
 
         private const string pluginNamePostfix = " BelviLix plugin for Revit";
-        private const string thisPluginName = ahuDimensioningSoftwareName + " BelviLix plugin for Revit";
+        private const string thisPluginName = ahuDimensioningSoftwareName + pluginNamePostfix;
 
         // Settings for pluging registry
         private const string pluginsRegistrySubKey = "ExSelectPro";
